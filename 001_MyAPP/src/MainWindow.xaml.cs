@@ -7,6 +7,7 @@ using System.IO;
 using Microsoft.Win32;
 using MyAPP;
 using System.Management;
+using LightBarAPP;
 
 namespace MyAPP
 {
