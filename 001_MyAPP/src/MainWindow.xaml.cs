@@ -440,6 +440,7 @@ namespace MyAPP
             if (UPS.UPSCheckPowerBat() == true && UPS.UPSCheckBatMode() == true)
             {
                 UPS.UPSEnable = 1;
+                SupportPwrBat = true;
                 if (UPS.UPSStatus == 1)
                 {
                     UPS.UPSSetAPHPMode(true);
