@@ -17,19 +17,37 @@ namespace MyAPP.Tests
             return (byte)Convert.ToUInt64(data);
         }
 
+        private static void StoreStatus(object status)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\OEM\MyApp"))
+            {
+                if (status == null)
+                {
+                    key.DeleteValue("UPSStatus", false);
+                }
+                else
+                {
+                    key.SetValue("UPSStatus", status, RegistryValueKind.DWord);
+                }
+            }
+        }
+
         private static object ReadStoredStatus()
         {
-            return Utility.RegistrySoftwareKeyRead(RegistryHive.LocalMachine, "\\OEM\\MyApp", "UPSStatus", null);
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\OEM\MyApp"))
+            {
+                return key.GetValue("UPSStatus");
+            }
         }
 
         [Fact]
         public void UPSSetAPHPModeChangesOnlyBit7()
         {
-            Assert.True(WMIEC.WMIWriteECRAM(0x476, 0x35));
+            Assert.True(WMIEC.WMIWriteECRAM(0x476, 0x75));
             UPS.UPSSetAPHPMode(true);
-            Assert.Equal(0xB5, ReadEC(0x476));
+            Assert.Equal(0xF5, ReadEC(0x476));
             UPS.UPSSetAPHPMode(false);
-            Assert.Equal(0x35, ReadEC(0x476));
+            Assert.Equal(0x75, ReadEC(0x476));
         }
 
         [Fact]
@@ -48,24 +66,30 @@ namespace MyAPP.Tests
         }
 
         [Fact]
-        public void LoadUPSRegistryWritesAnInvalidStatusBackAsZero()
+        public void LoadUPSRegistryTakesAnInvalidOrMissingStatusAsZero()
         {
-            Utility.RegistrySoftwareKeyWrite(RegistryHive.LocalMachine, "\\OEM\\MyApp", "UPSStatus", 5, RegistryValueKind.DWord);
+            StoreStatus(5);
             UPS.UPSStatus = 1;
             UPS.LoadUPSRegistry();
             Assert.Equal(0, UPS.UPSStatus);
             Assert.Equal(0, ReadStoredStatus());
+
+            StoreStatus(null);
+            UPS.UPSStatus = 1;
+            UPS.LoadUPSRegistry();
+            Assert.Equal(0, UPS.UPSStatus);
         }
 
         [Fact]
         public void SetUPSRegistryKeepsUPSStatus()
         {
+            StoreStatus(0);
             UPS.UPSStatus = 1;
             UPS.SetUPSRegistry();
+            Assert.Equal(1, ReadStoredStatus());
             UPS.UPSStatus = 0;
             UPS.LoadUPSRegistry();
             Assert.Equal(1, UPS.UPSStatus);
-            Assert.Equal(1, ReadStoredStatus());
         }
     }
 }
