@@ -454,7 +454,9 @@ namespace MyAPP
             {
                 UPS.UPSEnable = 0;
                 UPS.UPSSetAPHPMode(false);
-                SupportPwrBat = false;
+                // Bit 4 alone decides whether scan code 171 re-checks UPS later, so a start
+                // outside battery mode can still enable it when battery mode begins.
+                SupportPwrBat = UPS.UPSCheckPowerBat();
             }
 
             UPSUpdateLayout();
