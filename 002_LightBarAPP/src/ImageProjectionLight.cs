@@ -104,7 +104,7 @@ namespace LightBarAPP
 
         }
 
-        private  void SystemEvents_PowerModeChanged(object sender, Microsoft.Win32.PowerModeChangedEventArgs e)
+        private async void SystemEvents_PowerModeChanged(object sender, Microsoft.Win32.PowerModeChangedEventArgs e)
         {
             Utility.Log("SystemEvents_PowerModeChanged");
             if (e.Mode == Microsoft.Win32.PowerModes.Resume) //電源模式變更跳出
@@ -112,7 +112,8 @@ namespace LightBarAPP
                 Utility.Log("Resume");
                 // The settings are reloaded from the registry and re-sent after resume.
                 LoadRegistry();
-                Thread.Sleep(3000);
+                // Awaited, not slept, so the UI thread keeps servicing the low-level input hooks.
+                await System.Threading.Tasks.Task.Delay(3000);
                 SetBrightnessLevel(g_brightness_level, true);
                 SetBrightnessLayout(g_brightness_level);
                 SetColorLayout(g_color_level);
@@ -129,7 +130,7 @@ namespace LightBarAPP
                 byte value1 = Convert.ToByte(Convert.ToUInt64(val) & 0xff);
 
                 // Power-save and breathing are sent last, after the brightness and colour writes.
-                Thread.Sleep(500);
+                await System.Threading.Tasks.Task.Delay(500);
                 SetPowerSaveMode(g_PowerSaveMode, true);
                 SetBreathingLightEffect(g_BreathingLightEffect, true);
             }
@@ -768,7 +769,7 @@ namespace LightBarAPP
             else if (level == 4)
             {
                 this.img_Brightness_ball.Margin = new Thickness(316, 213, 0, 0);
-                this.img_Brightness_bar.Margin = new Thickness(143, 223, 0, 0);
+                this.img_Brightness_bar.Margin = new Thickness(143, 223, 79, 0);
                 if (g_brightness_level != 4)
                 {
                     SetBrightnessLevel(4, true);

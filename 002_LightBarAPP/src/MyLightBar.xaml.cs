@@ -121,7 +121,7 @@ namespace LightBarAPP
         }
 
         // restore the settings after wake up
-        private void SystemEvents_PowerModeChanged(object sender, PowerModeChangedEventArgs e)                       
+        private async void SystemEvents_PowerModeChanged(object sender, PowerModeChangedEventArgs e)                       
         {
             Utility.Log("SystemEvents_PowerModeChanged");
             if (e.Mode == PowerModes.Resume)
@@ -134,8 +134,9 @@ namespace LightBarAPP
                 LoadRegistry();
 
                 // Waits three seconds before any controller write after wake. The constructor uses
-                // the same delay before its first writes.
-                System.Threading.Thread.Sleep(3000);
+                // the same delay before its first writes. The wait is awaited, not slept, so the UI
+                // thread keeps servicing the low-level input hooks.
+                await System.Threading.Tasks.Task.Delay(3000);
                 // As at startup, this call writes the three colour bytes. The layout calls below
                 // only reposition the balls, because LoadRegistry has already set the globals.
                 SetBrightnessLevel(g_brightness_level,true);
@@ -159,7 +160,7 @@ namespace LightBarAPP
                 }
                 UInt64 ECCmdRet = Convert.ToUInt64(obj);
 
-                    System.Threading.Thread.Sleep(500);
+                    await System.Threading.Tasks.Task.Delay(500);
                     // Writes bit 1 of 0x0748 a second time, after a further half-second pause,
                     // following the layout call above.
                     SetPowerSaveMode(g_PowerSaveMode, true);
@@ -1594,7 +1595,7 @@ namespace LightBarAPP
             else if (level == 4)
             {
                 img_Brightness_ball.Margin = new System.Windows.Thickness(316, 300, 0, 0);
-                img_Brightness_bar.Margin = new System.Windows.Thickness(143, 310, 0, 0);
+                img_Brightness_bar.Margin = new System.Windows.Thickness(143, 310, 79, 0);
                 if (g_brightness_level != 4)
                 {
                     SetBrightnessLevel(4, true);
