@@ -1109,7 +1109,7 @@ namespace LightBarAPP
                 // Thread id 0 with no module handle installs a global low-level hook. Its
                 // callbacks run on the installing thread, here the UI thread, through that
                 // thread's message loop.
-                s_MouseHookHandle = NativeMethod.SetWindowsHookEx(14, s_MouseDelegate, IntPtr.Zero, 0); //WH_MOUSE_LL
+                s_MouseHookHandle = NativeMethod.SetWindowsHookEx(NativeMethod.WH_MOUSE_LL, s_MouseDelegate, IntPtr.Zero, 0);
                 if (s_MouseHookHandle == 0)
                 {
                     Console.WriteLine("SetWindowsHookEx Failed {0}", Marshal.GetLastWin32Error());
@@ -1120,7 +1120,7 @@ namespace LightBarAPP
             if (s_KeyboardHookHandle == 0)
             {
                 s_KeyBoardDelegate = KeyboardProc; //must be static
-                s_KeyboardHookHandle = NativeMethod.SetWindowsHookEx(13, s_KeyBoardDelegate, IntPtr.Zero, 0); //WH_KEYBOARD_LL
+                s_KeyboardHookHandle = NativeMethod.SetWindowsHookEx(NativeMethod.WH_KEYBOARD_LL, s_KeyBoardDelegate, IntPtr.Zero, 0);
                 if (s_KeyboardHookHandle == 0)
                 {
                     Console.WriteLine("SetWindowsHookEx Failed {0}", Marshal.GetLastWin32Error());

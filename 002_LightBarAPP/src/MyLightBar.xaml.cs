@@ -2088,9 +2088,8 @@ namespace LightBarAPP
             if (s_MouseHookHandle == 0)
             {
                 s_MouseDelegate = new NativeMethod.HookProc(MouseHookProc);
-                // 14 is WH_MOUSE_LL. With thread id 0 the hook sees mouse input for the whole
-                // desktop.
-                s_MouseHookHandle = NativeMethod.SetWindowsHookEx(14, s_MouseDelegate, IntPtr.Zero, 0);
+                // With thread id 0 the hook sees mouse input for the whole desktop.
+                s_MouseHookHandle = NativeMethod.SetWindowsHookEx(NativeMethod.WH_MOUSE_LL, s_MouseDelegate, IntPtr.Zero, 0);
                 if (s_MouseHookHandle == 0)
                 {
                     Console.WriteLine("SetWindowsHookEx Failed {0}", Marshal.GetLastWin32Error());
@@ -2101,8 +2100,8 @@ namespace LightBarAPP
             if (s_KeyboardHookHandle == 0)
             {
                 s_KeyBoardDelegate = new NativeMethod.HookProc(KeyboardProc);
-                // 13 is WH_KEYBOARD_LL, the low-level keyboard hook for the whole desktop.
-                s_KeyboardHookHandle = NativeMethod.SetWindowsHookEx(13, s_KeyBoardDelegate, IntPtr.Zero, 0);
+                // The low-level keyboard hook for the whole desktop.
+                s_KeyboardHookHandle = NativeMethod.SetWindowsHookEx(NativeMethod.WH_KEYBOARD_LL, s_KeyBoardDelegate, IntPtr.Zero, 0);
                 if (s_KeyboardHookHandle == 0)
                 {
                     Console.WriteLine("SetWindowsHookEx Failed {0}", Marshal.GetLastWin32Error());
