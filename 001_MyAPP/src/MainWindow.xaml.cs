@@ -648,7 +648,7 @@ namespace MyAPP
                     Utility.CheckProcessExistAndCreate("MyColor", new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).DirectoryName + "\\MyColor");
                     hWnd = MyAPP.NativeMethod.FindWindow(null, "MyColor");
                 }
-                NativeMethod.PostMessage(hWnd, 0x5447u, 0x103, 0);
+                NativeMethod.PostMessage(hWnd, APMessage.WM_MSG_MYAPP, APMessage.MSG_MYCOLOR_AP_SHOW, 0);
             }
             else if (RGBKeyboardType == 2 || RGBKeyboardType == 3 || RGBKeyboardType == 4)
             {
@@ -658,7 +658,7 @@ namespace MyAPP
                     Utility.CheckProcessExistAndCreate("MyColor2", new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).DirectoryName + "\\MyColor2");
                     hWnd = MyAPP.NativeMethod.FindWindow(null, "MyColor2");
                 }
-                NativeMethod.PostMessage(hWnd, 0x5447u, 0x403, 0);
+                NativeMethod.PostMessage(hWnd, APMessage.WM_MSG_MYAPP, APMessage.MSG_MYCOLOR2_AP_SHOW, 0);
             }
         }
 
@@ -675,7 +675,7 @@ namespace MyAPP
                 hWnd = MyAPP.NativeMethod.FindWindow(null, "MyMacrokey");
             }
 
-            NativeMethod.PostMessage(hWnd, 0x5447u, 0x203, 0);
+            NativeMethod.PostMessage(hWnd, APMessage.WM_MSG_MYAPP, APMessage.MSG_MYMACROKEY_AP_SHOW, 0);
         }
 
         private void FanToolBtn_Click(object sender, RoutedEventArgs e)
@@ -689,7 +689,7 @@ namespace MyAPP
                 Utility.CheckProcessExistAndCreate("MyFanBoost", new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).DirectoryName + "\\MyFan");
                 hWnd = MyAPP.NativeMethod.FindWindow(null, "MyFanBoost");
             }
-            NativeMethod.PostMessage(hWnd, 0x5447u, 0x303, 0);
+            NativeMethod.PostMessage(hWnd, APMessage.WM_MSG_MYAPP, APMessage.MSG_MYFANBOOST_AP_SHOW, 0);
         }
 
         private void TextLightBarSetting_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -707,7 +707,7 @@ namespace MyAPP
                     Utility.CheckProcessExistAndCreate("MyLightBar", new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).DirectoryName + "\\MyLightBar");
                     hWnd = MyAPP.NativeMethod.FindWindow(null, "LightBar");
                 }
-                NativeMethod.PostMessage(hWnd, 0x5447u, 0x508, 0);
+                NativeMethod.PostMessage(hWnd, APMessage.WM_MSG_MYAPP, APMessage.MSG_MYLIGHTBAR1_AP_SHOW, 0);
             }
             else if (m_ProjectID == 1 || m_ProjectID == 2)
             {
@@ -717,7 +717,7 @@ namespace MyAPP
                     Utility.CheckProcessExistAndCreate("MyLightBar", new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).DirectoryName + "\\MyLightBar");
                     hWnd = MyAPP.NativeMethod.FindWindow(null, "ImageProjectionLight");
                 }
-                NativeMethod.PostMessage(hWnd, 0x5447u, 0x513, 0);
+                NativeMethod.PostMessage(hWnd, APMessage.WM_MSG_MYAPP, APMessage.MSG_MYLIGHTBAR2_AP_SHOW, 0);
             }
             // Marking the event handled keeps the click from bubbling to
             // MainWindow_MouseLeftButtonDown and starting a drag. The early return above leaves it
@@ -809,7 +809,7 @@ namespace MyAPP
                                     Utility.CheckProcessExistAndCreate("MyLightBar", new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).DirectoryName + "\\MyLightBar");
                                     hWnd = MyAPP.NativeMethod.FindWindow(null, "LightBar");
                                 }
-                                NativeMethod.PostMessage(hWnd, 0x5447u, 0x509, 0);
+                                NativeMethod.PostMessage(hWnd, APMessage.WM_MSG_MYAPP, APMessage.MSG_MYLIGHTBAR1_AP_HIDE, 0);
                             }
                             else if (m_ProjectID == 1 || m_ProjectID == 2)
                             {
@@ -819,7 +819,7 @@ namespace MyAPP
                                     Utility.CheckProcessExistAndCreate("MyLightBar", new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).DirectoryName + "\\MyLightBar");
                                     hWnd = MyAPP.NativeMethod.FindWindow(null, "ImageProjectionLight");
                                 }
-                                NativeMethod.PostMessage(hWnd, 0x5447u, 0x514, 0);
+                                NativeMethod.PostMessage(hWnd, APMessage.WM_MSG_MYAPP, APMessage.MSG_MYLIGHTBAR2_AP_HIDE, 0);
                             }
                         }
                         WMIEC.WMIWriteECRAM(0x0748, data);

@@ -267,12 +267,12 @@ namespace LightBarAPP
 
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)//Win32函式
         {
-            if (msg == 21575)
+            if (msg == APMessage.WM_MSG_MYAPP)
             {
                 // wParam selects the action; any other value is ignored. Every message is left
                 // unhandled and falls through to the default processing.
-                Int32 lolo = (Int32)wParam;
-                if (lolo == 1299) //show window
+                Int32 command = (Int32)wParam;
+                if (command == APMessage.MSG_MYLIGHTBAR2_AP_SHOW) //show window
                 {
                     // Turning Topmost on and then off raises the window above others without
                     // leaving it pinned on top.
@@ -282,7 +282,7 @@ namespace LightBarAPP
                     this.ShowInTaskbar = true;
                     this.Topmost = false;
                 }
-                else if (lolo == 1300) //hide window
+                else if (command == APMessage.MSG_MYLIGHTBAR2_AP_HIDE) //hide window
                 {
                     this.Topmost = true;
                     this.Visibility = Visibility.Hidden;

@@ -340,8 +340,8 @@ namespace LightBarAPP
         /// <param name="e"></param>
         protected override void OnSourceInitialized(EventArgs e)
         {
-            // The window starts hidden and appears only when message 21575 arrives with wParam
-            // 1288.
+            // The window starts hidden and appears only when WM_MSG_MYAPP arrives with
+            // MSG_MYLIGHTBAR1_AP_SHOW.
             this.Visibility = Visibility.Hidden;
             // The HwndSource exists from this point on, so the WndProc hook can be added right
             // after the base call.
@@ -360,13 +360,13 @@ namespace LightBarAPP
         /// <returns></returns>
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
-            // Window message 21575 carries a command in wParam. 1288 shows and restores the
-            // window, 1289 hides it, and other values are ignored.
-            if (msg == 21575)
+            // WM_MSG_MYAPP carries a command in wParam. MSG_MYLIGHTBAR1_AP_SHOW shows and
+            // restores the window, MSG_MYLIGHTBAR1_AP_HIDE hides it, and other values are ignored.
+            if (msg == APMessage.WM_MSG_MYAPP)
             {
                 switch ((int)wParam)
                 {
-                    case 1288:
+                    case APMessage.MSG_MYLIGHTBAR1_AP_SHOW:
                         // Topmost is switched on and then off again, so the window comes to the
                         // front without staying above other windows.
                         this.Topmost = true;
@@ -375,7 +375,7 @@ namespace LightBarAPP
                         this.ShowInTaskbar = true;
                         this.Topmost = false;
                         break;
-                    case 1289:
+                    case APMessage.MSG_MYLIGHTBAR1_AP_HIDE:
                         this.Topmost = true;
                         this.Visibility = Visibility.Hidden;
                         this.WindowState = System.Windows.WindowState.Normal;
