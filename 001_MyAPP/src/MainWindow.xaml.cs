@@ -740,7 +740,7 @@ namespace MyAPP
                 // 65.
                 WMIEC.WMIReadECRAM(0x0767, ref returnData);
                 ulong BootLogo_data = Convert.ToUInt64(returnData) & 0x80;
-                WMIEC.WMIWriteECRAM(0x0767, (ulong)(1 + BootLogo_data));
+                WMIEC.WMIWriteECRAM(0x0767, 1 + BootLogo_data);
             }
             catch
             {
@@ -763,7 +763,7 @@ namespace MyAPP
                     // writes 0x82. The image follows scan code 57 or 58 in WMIHandleEvent.
                     WMIEC.WMIReadECRAM(0x0767, ref returnData);
                     ulong BootLogo_data = Convert.ToUInt64(returnData) & 0x80;
-                    WMIEC.WMIWriteECRAM(0x0767, (ulong)(2 + BootLogo_data));
+                    WMIEC.WMIWriteECRAM(0x0767, 2 + BootLogo_data);
                 }
                 catch
                 {

@@ -1714,9 +1714,9 @@ namespace LightBarAPP
                 // The three channel bytes follow the control byte at 0x0748, so +1, +2 and +3 land
                 // on 0x0749, 0x074A and 0x074B, which matches the log lines above. All three are
                 // rewritten because a brightness change alters every product.
-                WMIEC.WMIWriteECRAM((UInt64)0x0748 + 1, (UInt64)red_data);
-                WMIEC.WMIWriteECRAM((UInt64)0x0748 + 2, (UInt64)green_data);
-                WMIEC.WMIWriteECRAM((UInt64)0x0748 + 3, (UInt64)blue_data);
+                WMIEC.WMIWriteECRAM((UInt64)0x0748 + 1, red_data);
+                WMIEC.WMIWriteECRAM((UInt64)0x0748 + 2, green_data);
+                WMIEC.WMIWriteECRAM((UInt64)0x0748 + 3, blue_data);
             }
             SetBrightnessLevelRegistry();
         }
@@ -1737,7 +1737,7 @@ namespace LightBarAPP
                 // this runs.
                 red_data = (UInt64)(level * g_brightness_level);
                 Utility.Log(string.Format("0x0749h = {0}", red_data));
-                WMIEC.WMIWriteECRAM((UInt64)0x0748 + 1, (UInt64)red_data);
+                WMIEC.WMIWriteECRAM((UInt64)0x0748 + 1, red_data);
             }
             SetRedLevelRegistry();
         }
@@ -1756,7 +1756,7 @@ namespace LightBarAPP
                 // Same product rule as red: green level times brightness, written only to 0x074A.
                 green_data = (UInt64)(level * g_brightness_level);
                 Utility.Log(string.Format("0x074Ah = {0}", green_data));
-                WMIEC.WMIWriteECRAM((UInt64)0x0748 + 2, (UInt64)green_data);
+                WMIEC.WMIWriteECRAM((UInt64)0x0748 + 2, green_data);
             }
             SetGreenLevelRegistry();
         }
@@ -1775,7 +1775,7 @@ namespace LightBarAPP
                 // Same product rule as red: blue level times brightness, written only to 0x074B.
                 blue_data = (UInt64)(level * g_brightness_level);
                 Utility.Log(string.Format("0x074Bh = {0}", blue_data));
-                WMIEC.WMIWriteECRAM((UInt64)0x0748 + 3, (UInt64)blue_data);
+                WMIEC.WMIWriteECRAM((UInt64)0x0748 + 3, blue_data);
             }
             SetBlueLevelRegistry();
         }
